@@ -1,0 +1,6 @@
+public class HighScore
+{
+	public int score;
+	public string name;
+	public float date;
+} 

@@ -1,0 +1,5 @@
+using UnityEngine;
+public class Projectile : MonoBehaviour {
+
+    public int collisionPriority = 10;
+}
