@@ -734,10 +734,10 @@ public class Boss : MonoBehaviour
 			health -= 1;
 			damageSound.Play();
 			// apply damage
-			GameSettings.correctColorHit(pointScorePerHit);
+			GameSettings.correctColorHit(pointScorePerHit, null);
 			if(health >= 1)
 			{
-				Debug.Log("music " + musicLoops[4 - health].clip.name);
+				Debug.Log("music " + musicLoops[5 - health].clip.name);
 				// With health h the track is musicLoops[5 - h]. A first hit from 5 leaves 4 and
 				// plays loop 1, health 1 plays loop 4, and at 0 the slot is emptied.
 				musicLoop.currentSequence.musicTracks[0] = musicLoops[5 - health];
