@@ -358,6 +358,8 @@ public class MusicLoop : MonoBehaviour {
                             }
                             if(!found) {
                                 p.deactivate();
+                            } else {
+                                p.activate();
                             }
                         }
                     }
@@ -647,6 +649,6 @@ public class MusicLoop : MonoBehaviour {
         }
     }
     public static void energyRefilled() {
-        
+        colorStatus = 2;
     }
 }
