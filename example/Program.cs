@@ -48,8 +48,8 @@ public static class Program
 			General.camera.transform.Rotate(Vector3.up, yaw * 3, Space.World);
 			General.camera.transform.Rotate(new Vector3(1, 0, 0), -pitch * 3, Space.Self);
 		} else {
-			Host.SetAxis("Mouse X", yaw);
-			Host.SetAxis("Mouse Y", pitch);
+			Host.SetAxis("Mouse X", Input.GetAxis("Mouse X") + yaw);
+			Host.SetAxis("Mouse Y", Input.GetAxis("Mouse Y") + pitch);
 		}
 	}
 

@@ -152,7 +152,7 @@ public class JobTests
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
-			p.Run(20);
+			p.Run(10);
 			GameObject[] targets = p.Targets();
 			Assert.InRange(targets.Length, 4, p.s.targetGenerator.maxTargets);
 			foreach (GameObject t in targets) {

@@ -61,13 +61,23 @@ public sealed class Play : IDisposable
 		Host.Frame(1 / 60f);
 	}
 
-	/// Waits out the intro, looks at New Game, then straight ahead again.
+	/// Waits out the intro, looks at New Game, then turns away from the targets, so that only a test's shots hit.
 	public void NewGame(int startSequence = 0)
 	{
 		s.musicLoop.startSequence = startSequence;
 		Run(3);
 		Gaze("MenuNewGame");
-		AimAt(new Vector3(-10, 0, 0));
+		AimAt(new Vector3(10, 0, 0));
+	}
+
+	/// Reaches the laser sequence as the game does: from sequence 5, through its power-up.
+	public void LaserSequence()
+	{
+		NewGame(5);
+		s.musicLoop.powerUpCollected(s.musicLoop.laserPowerUp.GetComponent<PowerUp>());
+		while (s.musicLoop.currentSequence.laserToggleTimes == null) {
+			Host.Frame(1 / 60f);
+		}
 	}
 
 	/// Puts a copy of a projectile template at a point, as a shot arriving there.
