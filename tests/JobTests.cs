@@ -148,7 +148,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J7_TargetGroupsAppearAheadWithoutOverlapAndGameOverCollapsesThem()
+	public void J7_TargetGroupsAppearAheadWithoutOverlapNewGameClearsThemAndGameOverCollapsesThem()
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
@@ -160,6 +160,14 @@ public class JobTests
 				Assert.True(t.transform.position.x < 0);
 				Assert.All(targets.Where(o => o != t), o => Assert.True((o.transform.position - t.transform.position).magnitude > 2));
 			}
+			Host.SetTouchCount(1);
+			p.Run(0.05f);
+			Host.SetTouchCount(0);
+			p.Gaze("MenuNewGame");
+			Assert.All(targets, t => Assert.False(t));
+			p.AimAt(new Vector3(10, 0, 0));
+			p.Run(0.1f);
+			Assert.NotEmpty(p.Targets());
 			GameSettings.energy = 0;
 			p.Run(4);
 			Assert.Empty(p.Targets());

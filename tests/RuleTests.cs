@@ -298,7 +298,7 @@ public class GeneralMenuRules
 				p.Run(3);
 				p.Gaze("MenuFacebook");
 				p.Gaze("MenuFacebook");
-				Assert.Single(output.ToString().Split('\n').Where(l => l.StartsWith("OpenURL")));
+				Assert.Single(output.ToString().Split('\n'), l => l.StartsWith("OpenURL"));
 				Renderer item = GameObject.Find("MenuFacebook").renderer;
 				Assert.NotEqual(Color.white, item.material.color);
 				p.AimAt(new Vector3(-10, 0, 0));
