@@ -13,6 +13,7 @@ public static class Program
 	{
 		bool rift = Array.IndexOf(args, "--rift") >= 0, dive = Array.IndexOf(args, "--dive") >= 0;
 		Scene scene = Scene.Build(rift, dive);
+		Host.Frame(0);
 		Stopwatch clock = Stopwatch.StartNew();
 		double last = 0, nextReport = 0;
 		string shown = null;
