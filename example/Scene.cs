@@ -83,10 +83,6 @@ public class Scene
 		s.general.redMaterial = Material(Red);
 		s.general.greenMaterial = Material(Green);
 		s.general.orangeMaterial = Material(Orange);
-		s.general.white = White;
-		s.general.red = Red;
-		s.general.green = Green;
-		s.general.orange = Orange;
 		s.general.scoreTemplate = Text(Make("ScoreLine", templates.transform, Vector3.zero), "").gameObject;
 		s.general.scoreTemplate.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 		s.musicLoop.musicA = Audio(sounds, "MusicA");

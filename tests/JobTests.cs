@@ -64,9 +64,7 @@ public class JobTests
 		using (Play p = new Play()) {
 			p.NewGame();
 			p.Run(2);
-			Host.SetTouchCount(1);
-			p.Run(0.1f);
-			Host.SetTouchCount(0);
+			p.Touch();
 			Assert.True(p.s.general.menuContainer.activeSelf);
 			Assert.NotNull(GameObject.Find("MenuResume"));
 			Assert.Equal(0, Time.timeScale);
@@ -160,9 +158,7 @@ public class JobTests
 				Assert.True(t.transform.position.x < 0);
 				Assert.All(targets.Where(o => o != t), o => Assert.True((o.transform.position - t.transform.position).magnitude > 2));
 			}
-			Host.SetTouchCount(1);
-			p.Run(0.05f);
-			Host.SetTouchCount(0);
+			p.Touch();
 			p.Gaze("MenuNewGame");
 			Assert.All(targets, t => Assert.False(t));
 			p.AimAt(new Vector3(10, 0, 0));

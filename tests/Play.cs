@@ -52,6 +52,14 @@ public sealed class Play : IDisposable
 		Host.Frame(1 / 60f);
 	}
 
+	/// A touch on the screen for a few frames.
+	public void Touch()
+	{
+		Host.SetTouchCount(1);
+		Run(0.05f);
+		Host.SetTouchCount(0);
+	}
+
 	/// Looks at a menu item until its activation time has passed.
 	public void Gaze(string item)
 	{

@@ -318,9 +318,7 @@ public class GeneralMenuRules
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
-			Host.SetTouchCount(1);
-			p.Run(0.05f);
-			Host.SetTouchCount(0);
+			p.Touch();
 			GameSettings.score = 80;
 			p.Gaze("MenuExit");
 			Assert.True(Host.quitRequested);

@@ -77,10 +77,9 @@ namespace UnityEngine
 	{
 		public Color startColor = Color.white;
 		public float emissionRate = 10;
-		public bool isPlaying { get; private set; }
 
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public class Mesh : Object
