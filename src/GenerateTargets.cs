@@ -51,7 +51,7 @@ public class GenerateTargets : MonoBehaviour {
 					}
 				}
 			}
-			if(transform.childCount <= 1)
+			if(transform.childCount == 0)
 			{
 				collapseTargets = false;
 			}

@@ -208,6 +208,8 @@ public class BossRules
 	public void AComboOfThreeOrbiterHitsMakesTheBossVulnerable()
 	{
 		using (Play p = Orbiting()) {
+			// The orbiters ease out from the swarmers' spots to their orbit, 120 degrees apart, so that each shot touches one.
+			p.Run(2);
 			HitOrbiter(p);
 			HitOrbiter(p);
 			Assert.Equal(Boss.Stage.Orbiting, p.s.boss.stage);
