@@ -1,6 +1,5 @@
 // One test for each job in the game's job list (J1-J13), played through the example's scene.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -177,9 +177,7 @@ public class TargetCollisionRules
 			p.Shot(red, targets[1].transform.position, 10);
 			p.Run(0.1f);
 			Assert.Equal(100, GameSettings.score);
-			GameObject explosion = (GameObject)UnityEngine.Object.Instantiate(p.s.musicLoop.whiteBombShooter.explosionSphere, targets[2].transform.position, Quaternion.identity);
-			explosion.renderer.material.color = Scene.White;
-			explosion.AddComponent<Projectile>();
+			p.Shot(p.s.musicLoop.whiteBombShooter.explosionSphere, targets[2].transform.position);
 			p.Run(0.1f);
 			Assert.Equal(2, GameSettings.comboCounter);
 		}
