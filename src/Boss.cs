@@ -98,6 +98,7 @@ public class Boss : MonoBehaviour
 	public OrbiterHolder orbiterHolder;
 	private float rotationSpeed; // used for dynamically changing the speed		
 	private float originalRotationSpeed;
+	private int originalMaxSwarmers;
 	private float originalOrbiterRotationSpeed;
 	/// <summary>
 	/// Absolute Time.time of the next shockwave, set from nextShockwaveDeltaTime each time Orbiting
@@ -145,6 +146,7 @@ public class Boss : MonoBehaviour
 
 		originalRotationSpeed = GetComponent<Rotation>().speed;
 		rotationSpeed = originalRotationSpeed;
+		originalMaxSwarmers = maxSwarmers;
 		originalOrbiterRotationSpeed = orbiterHolder.GetComponent<Rotation>().speed;
 
 		// setStage(Gone) shifts the boss 20 units along -x, and Intro eases it back to this spot.
@@ -656,8 +658,8 @@ public class Boss : MonoBehaviour
 
 	/// <summary>
 	/// Returns the scene and GameSettings to their state before the boss: empty sequence, original
-	/// speeds and colour, swarmers destroyed and parts at their stored poses. It then sets the
-	/// stage to Gone.
+	/// speeds, swarmer count and colour, swarmers destroyed and parts at their stored poses. It then
+	/// sets the stage to Gone.
 	/// </summary>
 	public void resetGameSettings()
 	{
@@ -670,6 +672,8 @@ public class Boss : MonoBehaviour
 		musicLoop.currentSequence.musicTracks = new AudioSource[0];
 
 		GetComponent<Rotation>().speed = originalRotationSpeed;
+		rotationSpeed = originalRotationSpeed;
+		maxSwarmers = originalMaxSwarmers;
 		bossChangeColor(defaultColor);
 		orbiterHolder.GetComponent<Rotation>().speed = originalOrbiterRotationSpeed;
 		orbiterHolder.collapse();

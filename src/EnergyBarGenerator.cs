@@ -17,7 +17,7 @@ public class EnergyBarGenerator : MonoBehaviour {
 		eleHeight = enegeryElement.transform.localScale.y;
 		eleWidth = enegeryElement.transform.localScale.z;
 
-		float absPos = -( eleWidth  * 10 + gapBetweenElements ) * ( ( elements / 2) - 0.5f );
+		float absPos = -( eleWidth  * 10 + gapBetweenElements ) * ( ( elements / 2f) - 0.5f );
 
 		for(int i = 0; i < elements; i++) {
 			GameObject clone = (GameObject)Instantiate(enegeryElement);
@@ -44,7 +44,7 @@ public class EnergyBarGenerator : MonoBehaviour {
 
 				o.transform.localScale = Vector3.Lerp ( o.transform.localScale, new Vector3(o.transform.localScale.x, eleHeight, r * eleWidth), Time.deltaTime * 5);
 				o.transform.localPosition = Vector3.Lerp ( o.transform.localPosition, new Vector3(o.transform.localPosition.x, o.transform.localPosition.y, 
-					-( eleWidth  * 10 + gapBetweenElements ) * ( ( elements / 2) - 0.5f ) +  ( eleWidth  * 10 + gapBetweenElements ) * ( i + r/2 - 0.5f)), Time.deltaTime * 5);
+					-( eleWidth  * 10 + gapBetweenElements ) * ( ( elements / 2f) - 0.5f ) +  ( eleWidth  * 10 + gapBetweenElements ) * ( i + r/2 - 0.5f)), Time.deltaTime * 5);
 			}
 		}
 	}

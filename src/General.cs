@@ -22,6 +22,7 @@ public class General : MonoBehaviour {
 	public Color orange;
 
 	private DateTime timestampLookedAtMenuItem = DateTime.MaxValue; 
+	private GameObject menuItemLookedAt;
 
 	public static long millies;
 	public static Camera camera;
@@ -108,12 +109,13 @@ public class General : MonoBehaviour {
 			Physics.Raycast(r, out hit, menuDistance);
 			if(hit.collider != null) {
 				if(hit.collider.gameObject.tag == "Menu") {
-					if( timestampLookedAtMenuItem == DateTime.MaxValue ) {
+					if( timestampLookedAtMenuItem == DateTime.MaxValue || hit.collider.gameObject != menuItemLookedAt ) {
 						foreach(Renderer rend in menuContainer.GetComponentsInChildren<Renderer>()) {
 							rend.material.SetColor("_Color", menuDefaultColor );
 						}
 							
 						timestampLookedAtMenuItem = DateTime.Now;
+						menuItemLookedAt = hit.collider.gameObject;
 					} else {
 						GameObject g = hit.collider.gameObject;
 							

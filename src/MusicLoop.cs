@@ -319,7 +319,7 @@ public class MusicLoop : MonoBehaviour {
                                                 searchIndex++;
                                                 beatIndicator++;
                                                 if (searchIndex >= seq.shooters.Count) {
-                                                    shooter.indicateNextShot(0);
+                                                    beatIndicator = 0;
                                                     break;
                                                 }
                                             }

@@ -96,7 +96,7 @@ public class Shooting : MonoBehaviour {
 					sound.Play();
 				}
 
-				if(externalShootInitiated) {
+				if(externalShootInitiated && !isShooting) {
 					nextSoundStarts = long.MaxValue;
 				}
 			}

@@ -41,6 +41,7 @@ public class TargetCollision : MonoBehaviour {
 	{
 		if(resolveCollisionsAt > 0 && resolveCollisionsAt <= Time.time)
 		{
+			resolveCollisionsAt = 0;
 			resolveCollisions();
 		}
 	}
@@ -70,6 +71,7 @@ public class TargetCollision : MonoBehaviour {
 				PowerUp powerUp = gameObject.GetComponent<PowerUp>();
 				if(powerUp != null && powerUp.isActivated == false)
 				{
+					collisionGameobjects = new ArrayList();
 					return;
 				}
 				GameObject text = Instantiate(pointText, this.gameObject.transform.position, this.gameObject.transform.rotation) as GameObject;

@@ -256,10 +256,13 @@ public class JobTests
 				p.Run(1 / 60f);
 			}
 			Assert.True(powerUp.isActivated);
+			Assert.True(powerUp);
 			p.Shot(p.s.musicLoop.whiteProjectileShooter.projectile, powerUp.transform.position);
 			p.Run(0.5f);
 			Assert.False(powerUp);
 			Assert.Equal(1, p.s.musicLoop.sequenceIndex);
+			// the new sequence starts with the next measure
+			p.Run(GameSettings.convertBeatToMS(16) / 1000f);
 			Assert.True(p.s.musicLoop.redProjectileShooter.visible);
 			Assert.Equal((int)(GameSettings.initialEnergyReductionPerBeat * 1.07f), GameSettings.energyReductionPerBeat);
 		}

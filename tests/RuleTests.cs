@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -69,6 +70,10 @@ public class MusicLoopRules
 				}
 				p.Run(GameSettings.convertBeatToMS(15) / 1000f);
 				Assert.Equal(jump[0], p.s.musicLoop.sequenceIndex);
+				if (jump[0] == 2) {
+					// the sequence's last bomb has no next shot to indicate
+					Assert.Equal(0, p.s.musicLoop.whiteBombShooter.transform.Cast<Transform>().First().localScale.z);
+				}
 				p.Run(GameSettings.convertBeatToMS(2) / 1000f);
 				Assert.Equal(jump[1], p.s.musicLoop.sequenceIndex);
 			}
@@ -221,6 +226,34 @@ public class BossRules
 	}
 
 	[Fact]
+	public void SwarmersThatRanLowInOneFightAreAllBackInTheNext()
+	{
+		using (Play p = Orbiting()) {
+			Boss boss = p.s.boss;
+			// each combo turns three more swarmers into orbiters, and the third collapse finds fewer than minSwarmers
+			for (int i = 0; i < 3; i++) {
+				p.Run(i == 0 ? 2 : GameSettings.convertBeatToMS(5.5f) / 1000f + 2);
+				HitOrbiter(p);
+				HitOrbiter(p);
+				HitOrbiter(p);
+			}
+			p.Run(1);
+			for (int i = 0; i < boss.maxHealth; i++) {
+				p.Shot(p.s.musicLoop.HomingMissileShooter.projectile, boss.transform.position);
+				p.Run(0.05f);
+			}
+			p.Run(4);
+			Assert.Equal(Boss.Stage.Gone, boss.stage);
+			// the game goes on from the first sequence; the laser power-up leads on to the boss again
+			p.s.musicLoop.powerUpCollected(p.s.musicLoop.laserPowerUp.GetComponent<PowerUp>());
+			while (boss.stage != Boss.Stage.Orbiting) {
+				p.Run(0.5f);
+			}
+			Assert.True(UnityEngine.Object.FindObjectsOfType<Swarmer>().Length >= 12);
+		}
+	}
+
+	[Fact]
 	public void EachHitCostsHealthAndChangesTrackUntilTheBossDiesAndEverythingResets()
 	{
 		using (Play p = Orbiting()) {
@@ -320,6 +353,16 @@ public class GeneralMenuRules
 			p.NewGame();
 			p.Touch();
 			GameSettings.score = 80;
+			// the gaze moves on to Exit after more than half the activation time on another item
+			p.s.general.menuActiviationTime = 1;
+			p.AimAt(GameObject.Find("MenuFacebook").transform.position);
+			p.Run(0.05f);
+			Thread.Sleep(600);
+			p.AimAt(GameObject.Find("MenuExit").transform.position);
+			p.Run(0.05f);
+			Thread.Sleep(600);
+			p.Run(0.05f);
+			Assert.False(Host.quitRequested);
 			p.Gaze("MenuExit");
 			Assert.True(Host.quitRequested);
 			Assert.Equal(new[] { "80" }, p.Saved());
