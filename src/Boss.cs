@@ -61,7 +61,7 @@ public class Boss : MonoBehaviour
 	/// Swarmers owned by the boss. refillOrbiters takes entries from the front, and Dying and
 	/// resetGameSettings destroy the rest.
 	/// </summary>
-	ArrayList swarmers;
+	ArrayList swarmers = new ArrayList();
 	Color orbiterColor;
 	Color defaultColor;
 

@@ -86,13 +86,16 @@ public class JobTests
 	[Fact]
 	public void J4_EscapeEndsTheGameAndQuits()
 	{
-		using (Play p = new Play()) {
-			p.NewGame();
-			GameSettings.score = 1234;
-			Host.PressKey(KeyCode.Escape);
-			Host.Frame(1 / 60f);
-			Assert.True(Host.quitRequested);
-			Assert.Equal(new[] { "1234" }, p.Saved());
+		// the boss sequence starts with the boss's suspense music, before any swarmer is made
+		foreach (int startSequence in new[] { 0, 7 }) {
+			using (Play p = new Play()) {
+				p.NewGame(startSequence);
+				GameSettings.score = 1234;
+				Host.PressKey(KeyCode.Escape);
+				Host.Frame(1 / 60f);
+				Assert.True(Host.quitRequested);
+				Assert.Equal(new[] { "1234" }, p.Saved());
+			}
 		}
 	}
 
