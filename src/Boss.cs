@@ -201,15 +201,14 @@ public class Boss : MonoBehaviour
 		}
 		else if (stage == Stage.Dying)
 		{
-			// Each part moves outward along its rest offset (the offset is negated, then
-			// multiplied by -10) in world space. It also spins by an amount that grows with its
-			// index.
+			// Each part flies outward in world space along its rest offset, at ten offsets a
+			// second. It also spins by an amount that grows with its index.
 			int i = 0;
 			foreach (Transform go in bossObject.GetComponentInChildren<Transform>())
 			{
 				if (go != bossObject.transform)
 				{
-					go.Translate(bossObject.transform.TransformDirection(Vector3.zero - bossPartsNormalPositions[i]) * Time.deltaTime * -10.0f, Space.World);
+					go.Translate(bossObject.transform.TransformDirection(bossPartsNormalPositions[i]) * Time.deltaTime * 10.0f, Space.World);
 					go.Rotate(new Vector3(1.5f * i + 1.0f, 3.0f * i + 1.0f, i * i), Space.Self);
 					i++;
 				}
@@ -253,12 +252,10 @@ public class Boss : MonoBehaviour
 					// Each swarmer moves 5*deltaTime of the way to the boss centre per frame.
 					swarmer.transform.localPosition = Vector3.Lerp(swarmer.transform.localPosition, Vector3.zero, Time.deltaTime * 5);
 					
-					Vector3 diffV = swarmer.transform.localPosition - Vector3.zero;
-					
 					// The first swarmer within 0.1 of the centre ends the collapse for all of
 					// them. If fewer than minSwarmers remain, maxSwarmers drops to minSwarmers and
 					// a new list of that many is spawned.
-					if (diffV.magnitude <= 0.1f)
+					if ((swarmer.transform.localPosition - Vector3.zero).magnitude <= 0.1f)
 					{
 						collapseSwarmers = false;
 						
@@ -331,8 +328,8 @@ public class Boss : MonoBehaviour
 			while (newPos == null || (addedPoints.Contains(newPos) && addedPoints.Count < 100))
 			{
 				newPos = new AngleYPos();
-				newPos.y = ((float)(Random.Range(0, 8)) / 4.0f) * swarmerRadius - swarmerRadius;
-				newPos.angle = ((float)(Random.Range(0, 18)) / 9.0f) * Mathf.PI;
+				newPos.y = (Random.Range(0, 8) / 4.0f) * swarmerRadius - swarmerRadius;
+				newPos.angle = (Random.Range(0, 18) / 9.0f) * Mathf.PI;
 			} 
 			addedPoints.Add(newPos);
 			// Radius of the horizontal circle at height y. For r 4 and y -2 this is sqrt(16-4) ≈
@@ -798,9 +795,9 @@ public class Boss : MonoBehaviour
 				return false;
 			}
 			
-			// If parameter cannot be cast to Point return false.
+			// If parameter cannot be cast to AngleYPos return false.
 			AngleYPos p = obj as AngleYPos;
-			if ((System.Object)p == null)
+			if (p == null)
 			{
 				return false;
 			}
@@ -812,7 +809,7 @@ public class Boss : MonoBehaviour
 		public bool Equals(AngleYPos p)
 		{
 			// If parameter is null return false:
-			if ((object)p == null)
+			if (p == null)
 			{
 				return false;
 			}

@@ -137,7 +137,7 @@ public class GameSettings : MonoBehaviour {
 			pointsForNewEnergyElement += delta;
 
 			if(pointsForNewEnergyElement >= pointsNeededForNewEnergyElement) {
-				addEnergy( (int)(maxEnergy / energyBar.elements) );
+				addEnergy( maxEnergy / energyBar.elements );
 				pointsForNewEnergyElement = 0;
 
 				MusicLoop.energyRefilled();

@@ -109,7 +109,7 @@ public class Shooting : MonoBehaviour {
 				
 				if( !isLaser || laserInstance == null ) {
 					if( !isBendedLaser ) {
-						GameObject projectileInstance = (GameObject)Instantiate(projectile, new Vector3(this.transform.position.x, this.transform.position.y, this.transform.position.z), new Quaternion(this.transform.rotation.x, this.transform.rotation.y, this.transform.rotation.z, this.transform.rotation.w));
+						GameObject projectileInstance = (GameObject)Instantiate(projectile, this.transform.position, this.transform.rotation);
 						projectileInstance.transform.rotation = Quaternion.LookRotation( directionReferenceCamera.transform.forward * GameSettings.targetDistanceRadius + directionReferenceCamera.transform.position - this.transform.position );
 						projectileInstance.transform.Rotate(new Vector3(0, 0, 90), Space.Self);
 						projectileInstance.transform.Rotate(new Vector3(90, 0, 0), Space.Self);
