@@ -484,8 +484,9 @@ public class Boss : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Places the homing missile shooter on each of the 16 steps where i % beatsBetweenMissileShots
-	/// == 1 and leaves the other steps empty. With 4 that is steps 1, 5, 9 and 13.
+	/// Places the homing missile shooter on each beat of the measure where
+	/// i % beatsBetweenMissileShots == 1 and leaves the other steps empty. With 4 that is steps 1,
+	/// 5, 9 and 13.
 	/// </summary>
 	void newWeaponAppear()
 	{
@@ -495,7 +496,7 @@ public class Boss : MonoBehaviour
 		}
 
 		ArrayList shooters = new ArrayList();
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < musicLoop.measureDurationInBeats; i++)
 		{
 			if (i % beatsBetweenMissileShots == 1)
 			{
@@ -630,7 +631,7 @@ public class Boss : MonoBehaviour
 		}
 		else if (stage == Stage.Dying)
 		{
-			// Cancelling the pending return keeps the boss in Dying. All 16 shooter steps are
+			// Cancelling the pending return keeps the boss in Dying. All shooter steps are
 			// emptied, and the cleanup runs 3 s later in bossActuallyDead.
 			CancelInvoke("goBackToOrbiting");
 			CancelInvoke("flickerSwarmers");
@@ -644,7 +645,7 @@ public class Boss : MonoBehaviour
 				Destroy(swarmer);
 			}
 			ArrayList shooters = new ArrayList();
-			for (int i = 0; i < 16; i++)
+			for (int i = 0; i < musicLoop.measureDurationInBeats; i++)
 			{
 				shooters.Add(null);
 			}
@@ -661,7 +662,7 @@ public class Boss : MonoBehaviour
 	public void resetGameSettings()
 	{
 		ArrayList shooters = new ArrayList();
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < musicLoop.measureDurationInBeats; i++)
 		{
 			shooters.Add(null);
 		}

@@ -101,7 +101,7 @@ public class MusicLoop : MonoBehaviour {
 
         ArrayList shooters = new ArrayList();
         //1. sequence 1
-        for (int i = 0; i < 16; i++ ) {
+        for (int i = 0; i < measureDurationInBeats; i++ ) {
             if(i%2 == 1) {
                 shooters.Add(whiteProjectileShooter);
             } else {
@@ -121,7 +121,7 @@ public class MusicLoop : MonoBehaviour {
 
         //2. sequence
         shooters = new ArrayList();
-        for(int i = 0; i < 16; i++) {
+        for(int i = 0; i < measureDurationInBeats; i++) {
             if(i%8 == 7) {
                 shooters.Add(redProjectileShooter);
             } else if(i%2 == 1) {                
@@ -142,7 +142,7 @@ public class MusicLoop : MonoBehaviour {
 
         //3. sequence
         shooters = new ArrayList();
-        for (int i = 0; i < 16; i++) {
+        for (int i = 0; i < measureDurationInBeats; i++) {
             if (i == 0) {            
                 shooters.Add(whiteBombShooter);
             } else {                
@@ -157,7 +157,7 @@ public class MusicLoop : MonoBehaviour {
 
         //4. sequence
         shooters = new ArrayList();
-        for (int i = 0; i < 16; i++) {
+        for (int i = 0; i < measureDurationInBeats; i++) {
             if (i % 8 == 7) {
                 shooters.Add(redProjectileShooter);                
             } else if (i % 2 == 1 || i == 6 || i == 14) {
@@ -179,7 +179,7 @@ public class MusicLoop : MonoBehaviour {
 
         //5. sequence
         shooters = new ArrayList();
-        for (int i = 0; i < 16; i++) {
+        for (int i = 0; i < measureDurationInBeats; i++) {
             if (i == 0) {
                 shooters.Add(redBombShooter);
             } else {
@@ -194,7 +194,7 @@ public class MusicLoop : MonoBehaviour {
 
         //6. sequence
         shooters = new ArrayList();
-        for (int i = 0; i < 16; i++) {
+        for (int i = 0; i < measureDurationInBeats; i++) {
             if (i % 8 == 7) {
                 shooters.Add(redProjectileShooter);
             } else if (i % 2 == 1 || i == 6 || i == 14) {
@@ -225,7 +225,7 @@ public class MusicLoop : MonoBehaviour {
 
         //boss sequence
         shooters = new ArrayList();
-        for (int i = 0; i < 16; i++) {
+        for (int i = 0; i < measureDurationInBeats; i++) {
                 shooters.Add(null);            
         }
         targetSequence = new ArrayList();                        
