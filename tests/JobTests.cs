@@ -1,4 +1,4 @@
-// One test for each job in the game's job list (J1-J13), played through the example's scene.
+// One test for each job in the game's job list, played through the example's scene.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -9,7 +9,7 @@ public class JobTests
 	static float Bearing(Vector3 a, Vector3 b) { return Vector3.Dot(a.normalized, b.normalized); }
 
 	[Fact]
-	public void J1_IntroFadesIntoTheGameOverMenuWithTheBestScores()
+	public void IntroFadesIntoTheGameOverMenuWithTheBestScores()
 	{
 		using (Play p = new Play(false, 100, 500, 300, 50, 700, 200, 400)) {
 			p.Run(2.5f);
@@ -35,7 +35,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J2_LookingAtNewGameStartsAGame()
+	public void LookingAtNewGameStartsAGame()
 	{
 		using (Play p = new Play()) {
 			p.Run(3);
@@ -58,7 +58,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J3_ATouchPausesAndResumeGoesOn()
+	public void ATouchPausesAndResumeGoesOn()
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
@@ -84,7 +84,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J4_EscapeEndsTheGameAndQuits()
+	public void EscapeEndsTheGameAndQuits()
 	{
 		// the boss sequence starts with the boss's suspense music, before any swarmer is made
 		foreach (int startSequence in new[] { 0, 7 }) {
@@ -100,7 +100,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J5_MouseTurnsTheTurretWithinThePitchLimit()
+	public void MouseTurnsTheTurretWithinThePitchLimit()
 	{
 		using (Play p = new Play()) {
 			p.Run(0.1f);
@@ -127,7 +127,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J6_EachBeatFiresTheSequencesShooterTowardTheAim()
+	public void EachBeatFiresTheSequencesShooterTowardTheAim()
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
@@ -148,7 +148,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J7_TargetGroupsAppearAheadWithoutOverlapNewGameClearsThemAndGameOverCollapsesThem()
+	public void TargetGroupsAppearAheadWithoutOverlapNewGameClearsThemAndGameOverCollapsesThem()
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
@@ -173,7 +173,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J8_AShotOfTheTargetsColourScoresWithCombo()
+	public void AShotOfTheTargetsColourScoresWithCombo()
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
@@ -198,7 +198,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J9_EnergyDrainsEveryBeatAndRefillFlashesTheTurret()
+	public void EnergyDrainsEveryBeatAndRefillFlashesTheTurret()
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
@@ -224,7 +224,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J10_GameOverSavesTheScoreAndShowsItWithTheBest()
+	public void GameOverSavesTheScoreAndShowsItWithTheBest()
 	{
 		using (Play p = new Play(false, 900)) {
 			p.NewGame();
@@ -241,7 +241,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J11_ThePowerUpCanBeShotOnItsBeatAndMovesTheGameOn()
+	public void ThePowerUpCanBeShotOnItsBeatAndMovesTheGameOn()
 	{
 		using (Play p = new Play()) {
 			p.NewGame();
@@ -272,7 +272,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J12_TheBossRushesInAndItsShockwaveCostsEnergy()
+	public void TheBossRushesInAndItsShockwaveCostsEnergy()
 	{
 		using (Play p = new Play()) {
 			p.NewGame(7);
@@ -300,7 +300,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J13_ScenePartsSpinPulseAndTurnInsideOut()
+	public void ScenePartsSpinPulseAndTurnInsideOut()
 	{
 		using (Play p = new Play()) {
 			p.Run(0.1f);
