@@ -93,7 +93,7 @@ public class AxisControl : MonoBehaviour {
 	Quaternion GetScreenOrientationRotationFix(){
 		if(Screen.orientation == ScreenOrientation.Portrait)
 			return Quaternion.identity;
-		if(Screen.orientation == ScreenOrientation.LandscapeLeft || Screen.orientation == ScreenOrientation.LandscapeLeft)
+		if(Screen.orientation == ScreenOrientation.LandscapeLeft)
 			return Quaternion.Euler(0,0,-90);
 		if(Screen.orientation == ScreenOrientation.LandscapeRight)
 			return Quaternion.Euler(0,0,90);
