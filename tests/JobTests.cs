@@ -265,7 +265,7 @@ public class JobTests
 			Assert.False(powerUp);
 			Assert.Equal(1, p.s.musicLoop.sequenceIndex);
 			// the new sequence starts with the next measure
-			p.Run(GameSettings.convertBeatToMS(16) / 1000f);
+			p.Run(GameSettings.convertBeatToMS(p.s.musicLoop.measureDurationInBeats) / 1000f);
 			Assert.True(p.s.musicLoop.redProjectileShooter.visible);
 			Assert.Equal((int)(GameSettings.initialEnergyReductionPerBeat * 1.07f), GameSettings.energyReductionPerBeat);
 		}
